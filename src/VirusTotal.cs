@@ -15,8 +15,9 @@ namespace WindowsFormsApplication1
     {
         public string APIKey;
 
-        private string scan = "https://www.virustotal.com/api/scan_file.json";
-        private string results = "https://www.virustotal.com/api/get_file_report.json";
+        private static string api = Environment.GetEnvironmentVariable("VIRUSTOTAL_API") ?? "https://www.virustotal.com/api/";
+        private string scan = api + "scan_file.json";
+        private string results = api + "get_file_report.json";
 
         public VirusTotal(string apiKey)
         {
