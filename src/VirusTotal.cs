@@ -38,7 +38,7 @@ namespace WindowsFormsApplication1
                 Headers = { { "Content-type", "binary/octet-stream" } }
             };
             Byte[] data = client.UploadFile(scan, "POST", file);
-            string responsestring = Encoding.Default.GetString(data);
+            string responsestring = Encoding.UTF8.GetString(data);
             Dictionary<string, string> myResults = ParseJSON(responsestring);
 
             if (myResults.ContainsKey("scan_id"))
@@ -54,7 +54,7 @@ namespace WindowsFormsApplication1
         {
             Clipboard.SetText(id);
             string postdata = String.Format("resource={0}&key={1}", id, APIKey);
-            WebClient client = new WebClient();
+            WebClient client = new WebClient() { Encoding = Encoding.UTF8 };
             string result = client.UploadString(results, "POST", postdata);
             Dictionary<string, string> myResults = ParseJSON(result);
 
