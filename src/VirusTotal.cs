@@ -56,7 +56,7 @@ namespace WindowsFormsApplication1
             string postdata = String.Format("resource={0}&key={1}", id, APIKey);
             WebClient client = new WebClient() { Encoding = Encoding.UTF8 };
             string result = client.UploadString(results, "POST", postdata);
-            Dictionary<string, string> myResults = ParseJSON(result);
+            ParseJSON(result);
 
             return result;
 
